@@ -1,0 +1,17 @@
+/// <summary>
+/// Holds one mutable string; no check is made on what is stored.
+/// </summary>
+public sealed class StringWrapper
+{
+	private string _text;
+
+	public string GetText()
+	{
+		return _text;
+	}
+
+	public void SetText(string value)
+	{
+		_text = value;
+	}
+}

@@ -1,0 +1,82 @@
+using System.Windows;
+using System.Windows.Controls;
+
+/// <summary>
+/// Attached property that shows grey hint text in an empty TextBox and clears it on focus; grey
+/// foreground is the only marker that the hint is showing.
+/// </summary>
+public static class TextBoxPlaceholder
+{
+    public static readonly DependencyProperty PlaceholderProperty =
+        DependencyProperty.RegisterAttached("Placeholder", typeof(string), typeof(TextBoxPlaceholder), new PropertyMetadata(string.Empty, OnPlaceholderChanged));
+
+    public static string GetPlaceholder(DependencyObject element) => (string)element.GetValue(PlaceholderProperty);
+
+    public static void SetPlaceholder(DependencyObject element, string value) => element.SetValue(PlaceholderProperty, value);
+
+    static void OnPlaceholderChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
+    {
+        if (dependencyObject is TextBox textBox)
+        {
+            // Each handler delegate is created once and cached, so every TextBox shares the same
+            // instances; assigning the placeholder again adds the handlers again, since nothing
+            // unsubscribes here.
+            textBox.Loaded += PlaceholderHandlers.LoadedHandler ??= new RoutedEventHandler(OnLoaded);
+            textBox.GotFocus += PlaceholderHandlers.GotFocusHandler ??= new RoutedEventHandler(OnGotFocus);
+            textBox.LostFocus += PlaceholderHandlers.LostFocusHandler ??= new RoutedEventHandler(OnLostFocus);
+        }
+    }
+
+    static class PlaceholderHandlers
+    {
+        public static RoutedEventHandler? LoadedHandler;
+        public static RoutedEventHandler? GotFocusHandler;
+        public static RoutedEventHandler? LostFocusHandler;
+    }
+
+    static void OnLoaded(object? sender, RoutedEventArgs e)
+    {
+        if (sender is TextBox textBox && string.IsNullOrEmpty(textBox.Text))
+        {
+            ShowPlaceholder(textBox);
+        }
+    }
+
+    static void OnGotFocus(object? sender, RoutedEventArgs e)
+    {
+        if (sender is TextBox textBox)
+        {
+            // Compares by reference against the shared Gray brush, so a TextBox given any other
+            // grey brush is never treated as showing the hint.
+            if (textBox.Foreground == System.Windows.Media.Brushes.Gray)
+            {
+                // Clearing before restoring Black means typed text always starts empty rather than
+                // appending to the hint.
+                textBox.Text = string.Empty;
+                textBox.Foreground = System.Windows.Media.Brushes.Black;
+            }
+        }
+    }
+
+    static void OnLostFocus(object? sender, RoutedEventArgs e)
+    {
+        if (sender is TextBox textBox && string.IsNullOrEmpty(textBox.Text))
+        {
+            ShowPlaceholder(textBox);
+        }
+    }
+
+    static void ShowPlaceholder(TextBox textBox)
+    {
+        var placeholder = GetPlaceholder(textBox);
+        // Handlers are detached while the hint text and colour are set, then reattached with the
+        // same cached delegates so the -= and += match.
+        textBox.GotFocus -= PlaceholderHandlers.GotFocusHandler ??= new RoutedEventHandler(OnGotFocus);
+        textBox.LostFocus -= PlaceholderHandlers.LostFocusHandler ??= new RoutedEventHandler(OnLostFocus);
+        // Foreground is set before Text so the hint is already grey when it appears.
+        textBox.Foreground = System.Windows.Media.Brushes.Gray;
+        textBox.Text = placeholder;
+        textBox.GotFocus += PlaceholderHandlers.GotFocusHandler ??= new RoutedEventHandler(OnGotFocus);
+        textBox.LostFocus += PlaceholderHandlers.LostFocusHandler ??= new RoutedEventHandler(OnLostFocus);
+    }
+}
