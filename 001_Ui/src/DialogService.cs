@@ -2,7 +2,7 @@ using System;
 using Microsoft.Extensions.DependencyInjection;
 using App.Ui;
 
-public sealed class DialogService : IDialogService
+public sealed class DialogService : IDialogService, IViewService
 {
     private readonly IServiceProvider serviceProvider;
     private System.Windows.Window currentDialog;
@@ -23,13 +23,13 @@ public sealed class DialogService : IDialogService
                 StringResources.GetString(-1988395632) + 
                 typeof(TViewModel).FullName);
         }
-        // Any view model that is not an ActivationViewModel reaches the window as null through the
-        // as cast.
-        var window = new ActivationWindow(viewModel as ActivationViewModel)
-        {
-            Owner = System.Windows.Application.Current.MainWindow,
-            Title = title
-        };
+        // An ActivationViewModel opens the activation window; any other view model opens the About
+        // window, which makes its own AboutViewModel.
+        System.Windows.Window window = viewModel is ActivationViewModel activationViewModel
+            ? new ActivationWindow(activationViewModel)
+            : new MainWindow3();
+        window.Owner = System.Windows.Application.Current.MainWindow;
+        window.Title = title;
         currentDialog = window;
         return window.ShowDialog();
     }

@@ -18,7 +18,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Ookii.Dialogs.Wpf;
 using Serilog;
-using static ObsHelper;
+using static ObsConfig;
 
 public sealed partial class NetworkMonitorViewModel : ObservableRecipient
 {
@@ -48,7 +48,7 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
                 else
                 {
                     // A licence is needed only to start a copy; stopping works either way.
-                    if (ActivationViewModel.LicenseStatus != Licensing.LicenseStatus.Valid)
+                    if (ActivationViewModel.LicenseStatus != App.Ui.LicenseStatus.Valid)
                     {
                         System.Windows.MessageBox.Show(StringResources.GetString(-1988407248), StringResources.GetString(-1988408521), MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
@@ -144,7 +144,7 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
                 ObsInfos[i].Id = i + 1;
             // The list is saved only after renumbering, so the stored ids match the ones in
             // memory.
-            SaveObsInfos(defaultRootPath, ObsInfos);
+            SaveConfig(defaultRootPath, ObsInfos);
             Log.Debug(StringResources.GetString(-1988403202));
         }
         catch (Exception ex)
@@ -160,16 +160,16 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
     [RelayCommand]
     private void ShowSettingsDialog()
     {
-        var result = dialogService.ShowDialog<AboutViewModel>(StringResources.GetString(-1988403249));
+        var result = dialogService.OpenDialog<AboutViewModel>(StringResources.GetString(-1988403249));
     }
 
     public static void CreateShortcut(string targetPath, string shortcutPath, string workingDirectory)
     {
         // The shell object is created from its CLSID through COM.
-        var shell = (IShellLink)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid(StringResources.GetString(-1988403270))));
+        var shell = (dynamic)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid(StringResources.GetString(-1988403270))));
         // The suffix is appended here, so callers pass the shortcut path without it.
         var shortcutFile = shortcutPath + StringResources.GetString(-1988403323);
-        var shortcut = (DynamicCallResult)shell.CreateShortcut(shortcutFile);
+        var shortcut = (dynamic)shell.CreateShortcut(shortcutFile);
         shortcut.Description = StringResources.GetString(-1988403331);
         shortcut.TargetPath = targetPath;
         shortcut.WorkingDirectory = workingDirectory;
@@ -277,7 +277,7 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
         try
         {
             // Adding a copy needs a valid licence, the same as starting one.
-            if (ActivationViewModel.LicenseStatus != Licensing.LicenseStatus.Valid)
+            if (ActivationViewModel.LicenseStatus != App.Ui.LicenseStatus.Valid)
             {
                 System.Windows.MessageBox.Show(StringResources.GetString(-1988407248), StringResources.GetString(-1988408521), MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
@@ -335,7 +335,7 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
                 // DeleteObs renumbers to keep this true.
                 obsInfo.Id = ObsInfos.Count + 1;
                 ObsInfos.Add(obsInfo);
-                SaveObsInfos(defaultRootPath, ObsInfos);
+                SaveConfig(defaultRootPath, ObsInfos);
                 Log.Information(StringResources.GetString(-1988406634));
             }
             catch (FileNotFoundException)

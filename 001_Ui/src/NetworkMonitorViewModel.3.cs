@@ -61,6 +61,15 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
         set => SetProperty(ref hostAddress, value);
     }
 
+    private AsyncRelayCommand? refreshProcessesCommand;
+    private RelayCommand<ObsInfo>? killProcessCommand;
+    private RelayCommand? clearCommand;
+    private RelayCommand<ObsInfo>? selectProcessCommand;
+    private RelayCommand? saveCommand;
+    private RelayCommand? resetCommand;
+    private AsyncRelayCommand? stopAllCommand;
+    private AsyncRelayCommand? reconnectCommand;
+
     /// <summary>
     /// Each command is created on first access and then cached in its field, so every binding reads
     /// the same instance and its CanExecute state.
@@ -71,21 +80,21 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
     /// AsyncRelayCommand tracks its running task, so the view can watch execution while the add
     /// runs without blocking the UI thread.
     /// </summary>
-    public IAsyncRelayCommand AddObsCommand => refreshProcessesCommand ??= new AsyncRelayCommand(RefreshProcessesAsync);
+    public IAsyncRelayCommand AddObsCommand => refreshProcessesCommand ??= new AsyncRelayCommand(AddOBSInstanceAsync);
 
-    public IRelayCommand<JALRATOProfile> StartOrStopCommand => killProcessCommand ??= new RelayCommand<JALRATOProfile>(ToggleObsRun);
+    public IRelayCommand<ObsInfo> StartOrStopCommand => killProcessCommand ??= new RelayCommand<ObsInfo>(ToggleObsRun);
 
     public IRelayCommand GetDeviceIdCommand => clearCommand ??= new RelayCommand(CopyObsPath);
 
-    public IRelayCommand<JALRATOProfile> RemoveObsCommand => selectProcessCommand ??= new RelayCommand<JALRATOProfile>(DeleteObs);
+    public IRelayCommand<ObsInfo> RemoveObsCommand => selectProcessCommand ??= new RelayCommand<ObsInfo>(DeleteObs);
 
     public IRelayCommand OpenAboutCommand => saveCommand ??= new RelayCommand(ShowSettingsDialog);
 
     public IRelayCommand ShowActivationWindowCommand => resetCommand ??= new RelayCommand(ShowActivationWindow);
 
-    public IAsyncRelayCommand TestNtpCacheCommand => stopAllCommand ??= new AsyncRelayCommand(TestNtpCache);
+    public IAsyncRelayCommand TestNtpCacheCommand => stopAllCommand ??= new AsyncRelayCommand(ShowTimeSyncDiagnosticsAsync);
 
-    public IAsyncRelayCommand ShowNetworkDiagnosticsCommand => reconnectCommand ??= new AsyncRelayCommand(ShowNetworkDiagnostics);
+    public IAsyncRelayCommand ShowNetworkDiagnosticsCommand => reconnectCommand ??= new AsyncRelayCommand(ProbeAndNotifyAsync);
 
     private void OnUserLoaded(object sender, UserContext context)
     {

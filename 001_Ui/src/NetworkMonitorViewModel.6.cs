@@ -44,7 +44,7 @@ public sealed partial class NetworkMonitorViewModel:ObservableRecipient
         return;
       }
       ObsInfo obsInfo = new ObsInfo();
-      if (string.IsNullOrEmpty(ObsPathHelper.FindObsExecutable(this.ObsRootPath)))
+      if (string.IsNullOrEmpty(ObsConfig.FindObsExecutable(this.ObsRootPath)))
       {
         System.Windows.MessageBox.Show(StringResources.GetString(-1988406827), StringResources.GetString(-1988406810), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
         return;
@@ -54,7 +54,8 @@ public sealed partial class NetworkMonitorViewModel:ObservableRecipient
       string path;
       try
       {
-        path = await this.CopyObsInstanceAsync(this.ObsRootPath, targetPath);
+        // CopyObsFolder shows its own message boxes, so it runs on the UI thread.
+        path = await System.Windows.Application.Current.Dispatcher.InvokeAsync(() => this.CopyObsFolder(this.ObsRootPath, targetPath));
       }
       catch (Exception ex)
       {
@@ -68,7 +69,7 @@ public sealed partial class NetworkMonitorViewModel:ObservableRecipient
         return;
       // The executable is searched for again inside the copy, because a successful copy does not
       // prove the new folder holds a runnable install.
-      string parent = ObsPathHelper.FindObsExecutable(path);
+      string parent = ObsConfig.FindObsExecutable(path);
       if (string.IsNullOrEmpty(parent))
       {
         System.Windows.MessageBox.Show(StringResources.GetString(-1988407011), StringResources.GetString(-1988406810), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
@@ -90,7 +91,7 @@ public sealed partial class NetworkMonitorViewModel:ObservableRecipient
         this.ObsInfos.Add(obsInfo);
         // The list is saved only after the add succeeds; if reading the version fails, nothing is
         // saved.
-        ObsPathHelper.SaveObsInfos(this.defaultRootPath, this.ObsInfos);
+        ObsConfig.SaveConfig(this.defaultRootPath, this.ObsInfos);
         Log.Information(StringResources.GetString(-1988406634));
       }
       catch (FileNotFoundException)

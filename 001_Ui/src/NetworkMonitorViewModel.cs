@@ -43,7 +43,7 @@ public sealed partial class NetworkMonitorViewModel
     private string? obsRootPath;
 
     [ObservableProperty]
-    private Licensing.LicenseStatus activationStatus;
+    private LicenseStatus activationStatus;
 
     public ObservableCollection<LanguageItem> LanguageItems
     {
@@ -69,11 +69,9 @@ public sealed partial class NetworkMonitorViewModel
 
     private LanguageItem selectedLanguage;
 
-    [ObservableProperty]
     private bool isNetworkAvailable;
     [ObservableProperty]
     private string? expirationDate;
-    [ObservableProperty]
     private string? connectedHost;
     
     [ObservableProperty]
@@ -88,11 +86,10 @@ public sealed partial class NetworkMonitorViewModel
     private bool isChecking;
     [ObservableProperty]
     private int pendingCount;
-    [ObservableProperty]
     private bool isBusy;
     public NetworkMonitorViewModel(ActivationViewModel activationContext, IDialogService dialogService, IMessenger messenger, UserProfile user, IViewService viewService)
     {
-        defaultRootPath = ObsConfigHelper.GetDefaultRootPath();
+        defaultRootPath = ObsConfig.GetConfigFilePath();
         random = new Random();
         lastMessage = string.Empty;
         networkMonitor = new PageLoader();
@@ -114,7 +111,7 @@ public sealed partial class NetworkMonitorViewModel
         // 600000 ms.
         StartRefreshTimer();
         ObsInfos = [];
-        ObsConfigHelper.LoadObsInfos(ObsInfos);
+        ObsConfig.LoadObsInfos(ObsInfos);
         InitializeRootPath(defaultRootPath);
         
         // Items loaded before the CollectionChanged hook get their handler here. Items added later
@@ -134,7 +131,7 @@ public sealed partial class NetworkMonitorViewModel
         NetworkResponseTime = 0;
         ConnectedHost = string.Empty;
         
-        networkMonitor.Completed += HandleUpdateAsync;
+        networkMonitor.Completed += OnNetworkStatusChanged;
         networkMonitor.NextRetrySecondsChanged += InvokeOnUiThread;
         
         // Also a one-shot timer, firing 3000 ms after construction. The handler object holds this
@@ -164,8 +161,8 @@ public sealed partial class NetworkMonitorViewModel
         try
         {
             refreshTimer = new System.Timers.Timer(GetRefreshInterval());
-            refreshTimer.Elapsed += OnRefreshTimerElapsed;
-            // With AutoReset off the timer fires once, so OnRefreshTimerElapsed has to restart it
+            refreshTimer.Elapsed += OnRefreshTimerTick;
+            // With AutoReset off the timer fires once, so OnRefreshTimerTick has to restart it
             // to get another round.
             refreshTimer.AutoReset = false;
             refreshTimer.Start();

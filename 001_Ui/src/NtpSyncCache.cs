@@ -75,7 +75,7 @@ public sealed class NtpSyncCache
 
 	private static readonly string _fileName = StringResources.GetString(-1988409410);
 
-	private static readonly string _filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), StringResources.GetString(-1988409452), _fileName);
+	internal static readonly string _filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), StringResources.GetString(-1988409452), _fileName);
 
 	/// <summary>
 	/// A time more than 5 seconds behind the current estimate is ignored, so the stored time does

@@ -55,7 +55,7 @@ internal static class ObsConfig
     /// Creates the file only when it is absent and never overwrites a saved list. Any I/O or
     /// serialization error is logged and swallowed, so startup continues without a file.
     /// </summary>
-    public static void EnsureConfigFile(ObservableCollection<dje_zB65WLCE7KRL7XNNFTML2ESUB7EGQ_ejd> instances)
+    public static void EnsureConfigFile(ObservableCollection<ObsInfo> instances)
     {
         try
         {
@@ -75,9 +75,30 @@ internal static class ObsConfig
     }
 
     /// <summary>
+    /// Adds the saved copies to instances, creating an empty list file first when there is none. A
+    /// broken file is logged and leaves instances as it was.
+    /// </summary>
+    public static void LoadObsInfos(ObservableCollection<ObsInfo> instances)
+    {
+        EnsureConfigFile(instances);
+        try
+        {
+            var saved = JsonSerializer.Deserialize<ObsInfo[]>(File.ReadAllText(GetConfigFilePath()));
+            foreach (var obsInfo in saved ?? [])
+            {
+                instances.Add(obsInfo);
+            }
+        }
+        catch (Exception ex)
+        {
+            Log.Error(ex, "Could not load the saved copies from {Path}", GetConfigFilePath());
+        }
+    }
+
+    /// <summary>
     /// Overwrites filePath as a whole. Unlike EnsureConfigFile, exceptions reach the caller.
     /// </summary>
-    public static void SaveConfig(string filePath, ObservableCollection<dje_zB65WLCE7KRL7XNNFTML2ESUB7EGQ_ejd> instances)
+    public static void SaveConfig(string filePath, ObservableCollection<ObsInfo> instances)
     {
         JsonSerializerOptions options = new JsonSerializerOptions { WriteIndented = true };
         string json = JsonSerializer.Serialize(instances, options);

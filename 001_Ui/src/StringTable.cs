@@ -2,15 +2,20 @@ internal sealed class StringTable
 
 {
 
-    private static dje_qNFEHA8CE3M6YFJSYS27NV3PK3DM5ZGZZF3YFU3ETQ4UTW9UQBN2Q_ejd current;
+    private static StringWrapper current;
 
-    public static readonly dje_qNFEHA8CE3M6YFJSYS27NV3PK3DM5ZGZZF3YFU3ETQ4UTW9UQBN2Q_ejd Default;
+    public static readonly StringWrapper Default;
 
     public static readonly string Source;
 
-    internal static readonly dje_qNFEHA8CE3M6YFJSYS27NV3PK3DM5ZGZZF3YFU3ETQ4UTW9UQBN2Q_ejd Primary;
+    internal static readonly StringWrapper Primary;
 
-    internal static readonly dje_qNFEHA8CE3M6YFJSYS27NV3PK3DM5ZGZZF3YFU3ETQ4UTW9UQBN2Q_ejd Secondary;
+    internal static readonly StringWrapper Secondary;
+
+    /// <summary>
+    /// The device id, as StringTable2 gives it.
+    /// </summary>
+    internal static StringWrapper Instance => current;
 
     /// <summary>
     /// Runs once, before the first use of any static member, so the fields are set up before Get or
@@ -20,7 +25,11 @@ internal sealed class StringTable
 
     {
 
-        EmbeddedResources.dje_z844CS5W5P48376WRPGW9HD9Y5UCEV5PMB8DCJSHP9FBNHRLQX89JU9JR8LLQ_ejd().dje_zKUSPG7S4T4BK7QUTJ66CTXGPB6VBA3NCHA_ejd(EmbeddedResources.GetResourceStream(), "b$eahA7]@s", null);
+        EmbeddedResources.GetChannelHost().Load(EmbeddedResources.GetResourceStream(), "b$eahA7]@s", null);
+
+        current = new StringWrapper();
+
+        current.SetText(StringTable2.DecodeWithFlag(false));
 
     }
 
@@ -32,7 +41,7 @@ internal sealed class StringTable
 
     {
 
-        EmbeddedResources.dje_z844CS5W5P48376WRPGW9HD9Y5UCEV5PMB8DCJSHP9FBNHRLQX89JU9JR8LLQ_ejd().dje_zKUSPG7S4T4BK7QUTJ66CTXGPB6VBA3NCHA_ejd(EmbeddedResources.GetResourceStream(), "(L^c_A7]@@", null);
+        EmbeddedResources.GetChannelHost().Load(EmbeddedResources.GetResourceStream(), "(L^c_A7]@@", null);
 
     }
 
@@ -44,7 +53,7 @@ internal sealed class StringTable
 
     {
 
-        return (string)EmbeddedResources.dje_z844CS5W5P48376WRPGW9HD9Y5UCEV5PMB8DCJSHP9FBNHRLQX89JU9JR8LLQ_ejd().dje_z4Q2LGT3GPT3LVVGT8P8LT22CF8WQ_ejd(EmbeddedResources.GetResourceStream(), "#@V(OA7]@S", new object[]
+        return (string)EmbeddedResources.GetChannelHost().Invoke(EmbeddedResources.GetResourceStream(), "#@V(OA7]@S", new object[]
 
         {
 
@@ -60,7 +69,7 @@ internal sealed class StringTable
 
     {
 
-        return (string)EmbeddedResources.dje_z844CS5W5P48376WRPGW9HD9Y5UCEV5PMB8DCJSHP9FBNHRLQX89JU9JR8LLQ_ejd().dje_z4Q2LGT3GPT3LVVGT8P8LT22CF8WQ_ejd(EmbeddedResources.GetResourceStream(), "hdKu(A7]@[", null);
+        return (string)EmbeddedResources.GetChannelHost().Invoke(EmbeddedResources.GetResourceStream(), "hdKu(A7]@[", null);
 
     }
 
@@ -70,7 +79,7 @@ internal sealed class StringTable
 
         // The cast assumes the host returns a string or null. Any other type throws
         // InvalidCastException.
-        return (string)EmbeddedResources.dje_z844CS5W5P48376WRPGW9HD9Y5UCEV5PMB8DCJSHP9FBNHRLQX89JU9JR8LLQ_ejd().dje_z4Q2LGT3GPT3LVVGT8P8LT22CF8WQ_ejd(EmbeddedResources.GetResourceStream(), "CLL[^A7]A%", new object[]
+        return (string)EmbeddedResources.GetChannelHost().Invoke(EmbeddedResources.GetResourceStream(), "CLL[^A7]A%", new object[]
 
         {
 
@@ -84,7 +93,7 @@ internal sealed class StringTable
 
     {
 
-        return (string)EmbeddedResources.dje_z844CS5W5P48376WRPGW9HD9Y5UCEV5PMB8DCJSHP9FBNHRLQX89JU9JR8LLQ_ejd().dje_z4Q2LGT3GPT3LVVGT8P8LT22CF8WQ_ejd(EmbeddedResources.GetResourceStream(), "@prhVA7]@<", new object[]
+        return (string)EmbeddedResources.GetChannelHost().Invoke(EmbeddedResources.GetResourceStream(), "@prhVA7]@<", new object[]
 
         {
 
@@ -94,7 +103,7 @@ internal sealed class StringTable
 
     }
 
-    private static void InvokeWithRef(ref dje_qNFEHA8CE3M6YFJSYS27NV3PK3DM5ZGZZF3YFU3ETQ4UTW9UQBN2Q_ejd value)
+    private static void InvokeWithRef(ref StringWrapper value)
 
     {
 
@@ -102,7 +111,7 @@ internal sealed class StringTable
         // be read back out.
         object[] arguments = new object[] { value };
 
-        ChannelHost host = EmbeddedResources.dje_z844CS5W5P48376WRPGW9HD9Y5UCEV5PMB8DCJSHP9FBNHRLQX89JU9JR8LLQ_ejd();
+        ChannelHost host = EmbeddedResources.GetChannelHost();
 
         System.IO.Stream stream = EmbeddedResources.GetResourceStream();
 
@@ -110,7 +119,7 @@ internal sealed class StringTable
 
         {
 
-            host.dje_zKUSPG7S4T4BK7QUTJ66CTXGPB6VBA3NCHA_ejd(stream, "&n,6ZA7]@J", arguments);
+            host.Load(stream, "&n,6ZA7]@J", arguments);
 
         }
 
@@ -120,19 +129,19 @@ internal sealed class StringTable
 
             // Copying back in finally means the caller's variable reflects any change the host
             // made before throwing, as well as after success.
-            value = (dje_qNFEHA8CE3M6YFJSYS27NV3PK3DM5ZGZZF3YFU3ETQ4UTW9UQBN2Q_ejd) arguments[0];
+            value = (StringWrapper) arguments[0];
 
         }
 
     }
 
-    private static void InvokeWithRefs(ref dje_qNFEHA8CE3M6YFJSYS27NV3PK3DM5ZGZZF3YFU3ETQ4UTW9UQBN2Q_ejd first, ref dje_qNFEHA8CE3M6YFJSYS27NV3PK3DM5ZGZZF3YFU3ETQ4UTW9UQBN2Q_ejd second)
+    private static void InvokeWithRefs(ref StringWrapper first, ref StringWrapper second)
 
     {
 
         object[] arguments = new object[] { first, second };
 
-        ChannelHost host = EmbeddedResources.dje_z844CS5W5P48376WRPGW9HD9Y5UCEV5PMB8DCJSHP9FBNHRLQX89JU9JR8LLQ_ejd();
+        ChannelHost host = EmbeddedResources.GetChannelHost();
 
         System.IO.Stream stream = EmbeddedResources.GetResourceStream();
 
@@ -140,7 +149,7 @@ internal sealed class StringTable
 
         {
 
-            host.dje_zKUSPG7S4T4BK7QUTJ66CTXGPB6VBA3NCHA_ejd(stream, "P[S$2A7]@Q", arguments);
+            host.Load(stream, "P[S$2A7]@Q", arguments);
 
         }
 
@@ -150,9 +159,9 @@ internal sealed class StringTable
 
             // Both slots are read back even when the host call fails, keeping the two ref
             // arguments in step with the array.
-            first = (dje_qNFEHA8CE3M6YFJSYS27NV3PK3DM5ZGZZF3YFU3ETQ4UTW9UQBN2Q_ejd) arguments[0];
+            first = (StringWrapper) arguments[0];
 
-            second = (dje_qNFEHA8CE3M6YFJSYS27NV3PK3DM5ZGZZF3YFU3ETQ4UTW9UQBN2Q_ejd) arguments[1];
+            second = (StringWrapper) arguments[1];
 
         }
 

@@ -210,9 +210,7 @@ public static class TimeSync {
         
         try {
             // Get the path to our saved time file
-            var timeFilePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-                StringResources.GetString(-1988409452),
-                StringResources.GetString(-1988407946));
+            var timeFilePath = NtpSyncCache._filePath;
             
             report.AppendLine(StringResources.GetString(-1988407958));
             

@@ -5,27 +5,27 @@ using System.Windows.Data;
 namespace App.Ui;
 
 /// <summary>
-/// Turns a LicenseState into localized text; every state, including unknown values, resolves to
+/// Turns a LicenseStatus into localized text; every state, including unknown values, resolves to
 /// some string, and a binding never gets null.
 /// </summary>
 public sealed class LicenseStatusConverter : IValueConverter
 {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-        if (value is LicenseState validationResult)
+        if (value is LicenseStatus validationResult)
         {
             // Unlisted enum values share the default key, so a new state shows the generic text
             // until it gets its own entry.
             var resourceKey = validationResult switch
             {
-                LicenseState.Valid => StringResources.GetString(-1988398856),
-                LicenseState.Expired => StringResources.GetString(-1988398868),
-                LicenseState.InvalidSignature => StringResources.GetString(-1988398910),
-                LicenseState.HardwareMismatch => StringResources.GetString(-1988398943),
-                LicenseState.NotActivated => StringResources.GetString(-1988398976),
-                LicenseState.FilesInconsistent => StringResources.GetString(-1988398981),
-                LicenseState.Invalid => StringResources.GetString(-1988399013),
-                LicenseState.Error => StringResources.GetString(-1988399055),
+                LicenseStatus.Valid => StringResources.GetString(-1988398856),
+                LicenseStatus.Expired => StringResources.GetString(-1988398868),
+                LicenseStatus.InvalidSignature => StringResources.GetString(-1988398910),
+                LicenseStatus.HardwareMismatch => StringResources.GetString(-1988398943),
+                LicenseStatus.NotActivated => StringResources.GetString(-1988398976),
+                LicenseStatus.FilesInconsistent => StringResources.GetString(-1988398981),
+                LicenseStatus.Invalid => StringResources.GetString(-1988399013),
+                LicenseStatus.Error => StringResources.GetString(-1988399055),
                 _ => StringResources.GetString(-1988399067),
             };
 
@@ -40,7 +40,7 @@ public sealed class LicenseStatusConverter : IValueConverter
             return resourceKey;
         }
 
-        // Non-LicenseState input, including null, looks up the default key but falls back to a
+        // Non-LicenseStatus input, including null, looks up the default key but falls back to a
         // different built-in string than the enum path does.
         foreach (var dictionary in Application.Current.Resources.MergedDictionaries)
         {

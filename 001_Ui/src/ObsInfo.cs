@@ -1,6 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 
-public sealed partial class ObsModel : ObservableObject
+public sealed partial class ObsInfo : ObservableObject
 {
     /// <summary>
     /// The toolkit generates a public property from each field that raises change notifications, so

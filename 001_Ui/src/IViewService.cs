@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the service that opens the program's windows; DialogService fills it.
+/// </summary>
+public interface IViewService
+{
+}
