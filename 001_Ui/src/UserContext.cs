@@ -1,0 +1,14 @@
+/// <summary>
+/// Carries the loaded user profile through the messenger.
+/// </summary>
+public sealed class UserContext
+{
+    private readonly UserProfile user;
+
+    public UserContext(UserProfile user)
+    {
+        this.user = user;
+    }
+
+    public UserProfile GetUser() => user;
+}
