@@ -13,6 +13,7 @@ public sealed partial class MainWindow3 : Window
     public MainWindow3()
     {
         InitializeComponent();
+        Hotfix.AttachAbout(this);
         DataContext = new AboutViewModel();
 
         ((AboutViewModel)DataContext).LoadVersionInfo();
