@@ -1,0 +1,34 @@
+[Collection("ntp")]
+public sealed class TimeSyncTests
+{
+    [Fact]
+    public void QueryNtpServerGivesTheServersTime()
+    {
+        var time = TimeSync.QueryNtpServer(NtpServerFixture.Host);
+        Assert.InRange((time - DateTimeOffset.UtcNow).TotalSeconds, -5, 5);
+    }
+
+    [Fact]
+    public async Task WithNoServerAnsweringSyncFallsBackToTheCachedEstimate()
+    {
+        // The servers that TimeSync names are hidden strings, which do not resolve here.
+        var trusted = DateTimeOffset.UtcNow.AddMinutes(-30);
+        File.Delete(NtpSyncCache._filePath);
+        NtpSyncCache.SaveNtpSync(trusted, 0);
+
+        var time = await TimeSync.SyncWithRetriesAsync(1);
+        Assert.InRange((time!.Value - trusted).TotalSeconds, 0, 5);
+    }
+
+    [Fact]
+    public async Task DiagnosticsReportTheCacheFile()
+    {
+        File.Delete(NtpSyncCache._filePath);
+        NtpSyncCache.SaveNtpSync(DateTimeOffset.UtcNow, 0);
+
+        var report = await TimeSync.GetDiagnosticsAsync();
+        Assert.Contains(StringResources.GetString(-1988407993) + NtpSyncCache._filePath, report);
+        Assert.Contains(StringResources.GetString(-1988407616), report);
+        Assert.Contains(StringResources.GetString(-1988407483), report);
+    }
+}
