@@ -3,7 +3,13 @@ using System.Text.Json.Nodes;
 
 public sealed class NtpSyncCacheTests
 {
-    public NtpSyncCacheTests() => File.Delete(NtpSyncCache._filePath);
+    public NtpSyncCacheTests() => ClearCache();
+
+    internal static void ClearCache()
+    {
+        if (File.Exists(NtpSyncCache._filePath))
+            File.Delete(NtpSyncCache._filePath);
+    }
 
     [Fact]
     public async Task ASavedTimeLoadsBackMovedOnByTheElapsedTime()

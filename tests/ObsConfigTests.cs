@@ -32,7 +32,8 @@ public sealed class ObsConfigTests
     [Fact]
     public void SavedCopiesLoadBackAndAreNeverOverwrittenByEnsure()
     {
-        File.Delete(ObsConfig.GetConfigFilePath());
+        if (File.Exists(ObsConfig.GetConfigFilePath()))
+            File.Delete(ObsConfig.GetConfigFilePath());
         var saved = new ObservableCollection<ObsInfo>
         {
             new() { Id = 1, ObsName = "one", ObsPath = "/copies/1/app", ParentObsRootPath = "/root", Pid = 7, IsRunning = true },

@@ -13,7 +13,7 @@ public sealed class TimeSyncTests
     {
         // The servers that TimeSync names are hidden strings, which do not resolve here.
         var trusted = DateTimeOffset.UtcNow.AddMinutes(-30);
-        File.Delete(NtpSyncCache._filePath);
+        NtpSyncCacheTests.ClearCache();
         NtpSyncCache.SaveNtpSync(trusted, 0);
 
         var time = await TimeSync.SyncWithRetriesAsync(1);
@@ -23,7 +23,7 @@ public sealed class TimeSyncTests
     [Fact]
     public async Task DiagnosticsReportTheCacheFile()
     {
-        File.Delete(NtpSyncCache._filePath);
+        NtpSyncCacheTests.ClearCache();
         NtpSyncCache.SaveNtpSync(DateTimeOffset.UtcNow, 0);
 
         var report = await TimeSync.GetDiagnosticsAsync();
