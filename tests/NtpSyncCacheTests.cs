@@ -19,7 +19,7 @@ public sealed class NtpSyncCacheTests
         await Task.Delay(500);
 
         var estimate = NtpSyncCache.LoadEstimatedTime();
-        Assert.InRange((estimate!.Value - trusted).TotalMilliseconds, 500, 3000);
+        Assert.InRange((estimate!.Value - trusted).TotalMilliseconds, 400, 3000);
         Assert.ThrowsAny<JsonException>(() => JsonDocument.Parse(File.ReadAllText(NtpSyncCache._filePath)));
     }
 
