@@ -72,6 +72,31 @@ public sealed class NtpClientTests
     }
 
     [Fact]
+    public async Task TheOffsetIsNotBiasedByASymmetricPathDelay()
+    {
+        // A server whose request and reply each take 200 ms on the way, with the same clock as ours.
+        using var server = new System.Net.Sockets.UdpClient(new System.Net.IPEndPoint(System.Net.IPAddress.Parse("127.0.0.4"), 123));
+        var reply = Task.Run(async () =>
+        {
+            var request = await server.ReceiveAsync();
+            await Task.Delay(200);
+            var data = new byte[48];
+            data[0] = 0x24;
+            data[1] = 1;
+            var now = DateTime.UtcNow - new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(data.AsSpan(40), (uint)now.TotalSeconds);
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(data.AsSpan(44), (uint)(now.TotalSeconds % 1 * 4294967296.0));
+            await Task.Delay(200);
+            await server.SendAsync(data, request.RemoteEndPoint);
+        });
+
+        var info = await new NtpClient().GetDetailedTimeAsync("127.0.0.4");
+        await reply;
+        Assert.InRange(info.RoundTripDelay.TotalMilliseconds, 350, 1000);
+        Assert.InRange(info.TimeOffset.TotalMilliseconds, -100, 100);
+    }
+
+    [Fact]
     public async Task UpdatedOptionsApplyToTheNextQuery()
     {
         var client = new NtpClient();

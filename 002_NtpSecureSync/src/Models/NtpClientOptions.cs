@@ -35,6 +35,7 @@ namespace NtpSecureSync.Models
 
         /// <summary>
         /// 是否启用网络延迟补偿
+        /// The offset formula always takes the path delay out, so this no longer changes the result.
         /// </summary>
         public bool EnableNetworkDelayCompensation { get; set; } = true;
 
@@ -86,8 +87,8 @@ namespace NtpSecureSync.Models
         // 简单的时区ID转换
         private static string GetPlatformTimeZoneId(string timeZoneId)
         {
-            // Lookup ignores case. An ID that is not in the map is passed through unchanged to
-            // FindSystemTimeZoneById.
+            // Lookup ignores case. An ID that is not in the map, or is already in this platform's
+            // form (IANA IDs hold a '/'), is passed through unchanged to FindSystemTimeZoneById.
             var map = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
             {
                 { "China Standard Time", "Asia/Shanghai" },
@@ -102,11 +103,11 @@ namespace NtpSecureSync.Models
             };
             if (OperatingSystem.IsWindows())
             {
-                return map.TryGetValue(timeZoneId, out var winId) ? winId : timeZoneId;
+                return map.TryGetValue(timeZoneId, out var winId) && !winId.Contains('/') ? winId : timeZoneId;
             }
             else // Linux, macOS etc.
             {
-                return map.TryGetValue(timeZoneId, out var unixId) ? unixId : timeZoneId;
+                return map.TryGetValue(timeZoneId, out var unixId) && unixId.Contains('/') ? unixId : timeZoneId;
             }
         }
     }

@@ -213,16 +213,9 @@ namespace NtpSecureSync.Services
                     // 计算往返延迟和时间偏移
                     var roundTripDelay = responsePacket.GetRoundTripDelay(t1, t2, t3, t4);
                     // Example: t1 = 0 ms, t2 = t3 = 150 ms, t4 = 100 ms gives a delay of 100 ms
-                    // and an offset of (150 + (50)) / 2 = 100 ms.
+                    // and an offset of (150 + (50)) / 2 = 100 ms. The formula already takes the
+                    // path delay out, which is the network delay compensation.
                     var timeOffset = responsePacket.GetTimeOffset(t1, t2, t3, t4);
-
-                    // 如果启用了网络延迟补偿，则补偿时间偏移
-                    if (_options.EnableNetworkDelayCompensation)
-                    {
-                        // Continuing the example, compensation adds half of the 100 ms delay, so
-                        // the reported offset becomes 150 ms.
-                        timeOffset += roundTripDelay / 2;
-                    }
 
                     // 这是服务器报告的在UTC时区的时间
                     var serverUtcTime = t2;
