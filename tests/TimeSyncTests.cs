@@ -1,3 +1,8 @@
+using System.Collections.Concurrent;
+using Serilog;
+using Serilog.Core;
+using Serilog.Events;
+
 [Collection("ntp")]
 public sealed class TimeSyncTests
 {
@@ -18,6 +23,30 @@ public sealed class TimeSyncTests
 
         var time = await TimeSync.SyncWithRetriesAsync(1);
         Assert.InRange((time!.Value - trusted).TotalSeconds, 0, 5);
+    }
+
+    [Fact]
+    public async Task EachAttemptOfOneSyncAsksTheNextServer()
+    {
+        var sink = new MessageSink();
+        Log.Logger = new LoggerConfiguration().WriteTo.Sink(sink).CreateLogger();
+        try
+        {
+            await TimeSync.SyncWithRetriesAsync(4);
+        }
+        finally
+        {
+            Log.Logger = Logger.None;
+        }
+        // The failure of the fourth of TimeSync's servers, which only a fourth attempt asks.
+        Assert.Contains(sink.Messages, m => m.Contains(StringResources.GetString(-1988409221)));
+    }
+
+    private sealed class MessageSink : ILogEventSink
+    {
+        public readonly ConcurrentQueue<string> Messages = new();
+
+        public void Emit(LogEvent logEvent) => Messages.Enqueue(logEvent.RenderMessage());
     }
 
     [Fact]

@@ -68,11 +68,11 @@ public static class TimeSync {
             if (attempt > 0) 
                 await Task.Delay((int)Math.Min(1000 * Math.Pow(2, attempt-1), 5000));
             
+            // Rotation starts one past the last good server, and each further attempt within one
+            // call asks the server after the one before.
+            int serverIndex = (GetNextServerIndex() + attempt) % NtpServers.Length;
+            string server = NtpServers[serverIndex];
             try {
-                // Rotation starts one past the last good server, so each attempt within one call
-                // asks the same server until a success changes the index.
-                int serverIndex = GetNextServerIndex();
-                string server = NtpServers[serverIndex];
                 var state = ServerStates.GetOrAdd(
                     server, 
                     _ => new ServerState());
@@ -100,18 +100,16 @@ public static class TimeSync {
                         
                         return new DateTimeOffset(timeInfo.ServerTime);
                     }
+                    
+                    // Only a query that reports no success counts as a failure; an attempt that
+                    // ShouldRefresh declined does not restart the 30-second wait.
+                    state.RecordFailure();
                 }
-                
-                // This is reached both when the query reports no success and when ShouldRefresh
-                // declined the query, so a skipped attempt still counts as a failure.
-                state.RecordFailure();
             }
             catch (Exception ex) {
-                // The failure is charged to the last successful server, or to server 0, not always
-                // to the server that was queried. The indexer relies on the TryAdd loop above
-                // having created every entry.
-                string failedServer = NtpServers[GetCurrentServerIndex()];
-                ServerStates[failedServer].RecordFailure();
+                // The failure is charged to the server that was queried. The indexer relies on the
+                // TryAdd loop above having created every entry.
+                ServerStates[server].RecordFailure();
                 Log.Error(StringResources.GetString(-1988408257) + ex.Message);
             }
         }
@@ -151,9 +149,8 @@ public static class TimeSync {
         // 47 bytes stay zero, which is a valid request.
         ntpData[0] = 0x1B;
 
-        // Only the first resolved address is used. Because the socket below is IPv4, an IPv6 first
-        // entry would make Connect fail.
-        IPAddress address = Dns.GetHostEntry(host).AddressList[0];
+        // The first IPv4 address is used, because the socket below is IPv4.
+        IPAddress address = Array.Find(Dns.GetHostEntry(host).AddressList, a => a.AddressFamily == AddressFamily.InterNetwork);
         IPEndPoint endPoint = new IPEndPoint(address, 123);
 
         try
