@@ -28,8 +28,8 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
         try
         {
             // A copy whose executable has been removed is refused before any start or stop is
-            // tried.
-            if (!File.Exists(item.ObsPath))
+            // tried; a null item does nothing.
+            if (item != null && !File.Exists(item.ObsPath))
             {
                 System.Windows.MessageBox.Show(StringResources.GetString(-1988404212), StringResources.GetString(-1988406994), MessageBoxButton.OK, MessageBoxImage.Warning);
                 Log.Warning(StringResources.GetString(-1988403775) + item.ObsPath);
@@ -40,7 +40,8 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
             {
                 if (item.IsRunning)
                 {
-                    Process.GetProcessById(item.Pid).Kill();
+                    using (var process = Process.GetProcessById(item.Pid))
+                        process.Kill();
                     // A Pid of -1 marks an entry with no process attached.
                     item.Pid = -1;
                     item.IsRunning = false;
@@ -129,9 +130,13 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
             {
                 if (System.Windows.MessageBox.Show(runningMessage, title, MessageBoxButton.YesNo, MessageBoxImage.Warning) ==
                     MessageBoxResult.No) return;
-                // A running copy is killed before its folder is deleted, because files held by a
-                // live process could block the recursive delete.
-                Process.GetProcessById(obsInfo.Pid).Kill();
+                // A running copy is killed, and its exit awaited, before its folder is deleted,
+                // because files held by a live process could block the recursive delete.
+                using (var process = Process.GetProcessById(obsInfo.Pid))
+                {
+                    process.Kill();
+                    process.WaitForExit();
+                }
             }
 
             // The folder may already be gone. The entry is still removed from the list in that
@@ -218,7 +223,7 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
                 // Copies are made inside the source root, so anything under the copies folder is
                 // skipped. Without this, every earlier copy would be nested again inside each new
                 // copy.
-                if (!dir.StartsWith(destinationDir, StringComparison.OrdinalIgnoreCase)
+                if (!(dir + Path.DirectorySeparatorChar).StartsWith(destinationDir, StringComparison.OrdinalIgnoreCase)
                    )
                 {
                     var targetDir =

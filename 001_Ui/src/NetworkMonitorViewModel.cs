@@ -194,7 +194,8 @@ public sealed partial class NetworkMonitorViewModel
             {
                 // GetProcessById throws if the pid is no longer live. The catch logs it and leaves
                 // that item's Pid and IsRunning unchanged, so it still counts as running below.
-                Process.GetProcessById(target.Pid).Kill();
+                using (var process = Process.GetProcessById(target.Pid))
+                    process.Kill();
                 target.Pid = -1;
                 target.IsRunning = false;
             }

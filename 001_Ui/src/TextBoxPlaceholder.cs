@@ -24,6 +24,7 @@ public static class TextBoxPlaceholder
             textBox.Loaded += PlaceholderHandlers.LoadedHandler ??= new RoutedEventHandler(OnLoaded);
             textBox.GotFocus += PlaceholderHandlers.GotFocusHandler ??= new RoutedEventHandler(OnGotFocus);
             textBox.LostFocus += PlaceholderHandlers.LostFocusHandler ??= new RoutedEventHandler(OnLostFocus);
+            textBox.TextChanged += PlaceholderHandlers.TextChangedHandler ??= new TextChangedEventHandler(OnTextChanged);
         }
     }
 
@@ -32,6 +33,7 @@ public static class TextBoxPlaceholder
         public static RoutedEventHandler? LoadedHandler;
         public static RoutedEventHandler? GotFocusHandler;
         public static RoutedEventHandler? LostFocusHandler;
+        public static TextChangedEventHandler? TextChangedHandler;
     }
 
     static void OnLoaded(object? sender, RoutedEventArgs e)
@@ -63,6 +65,16 @@ public static class TextBoxPlaceholder
         if (sender is TextBox textBox && string.IsNullOrEmpty(textBox.Text))
         {
             ShowPlaceholder(textBox);
+        }
+    }
+
+    static void OnTextChanged(object? sender, TextChangedEventArgs e)
+    {
+        // Text set by binding or code while the hint shows is a real value: it turns black, so it
+        // is neither shown as the hint nor cleared on focus.
+        if (sender is TextBox textBox && textBox.Foreground == System.Windows.Media.Brushes.Gray && textBox.Text != GetPlaceholder(textBox))
+        {
+            textBox.Foreground = System.Windows.Media.Brushes.Black;
         }
     }
 
