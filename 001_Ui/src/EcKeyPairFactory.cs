@@ -25,10 +25,12 @@ internal sealed class EcKeyPairFactory
 	}
 
 	/// <summary>
-	/// Leaves _generator null, so GenerateKeyPair cannot be used on an instance built by Create.
+	/// For Create: 256-bit keys from an unseeded SecureRandom, so each key differs.
 	/// </summary>
 	private EcKeyPairFactory()
 	{
+		_generator = new ECKeyPairGenerator();
+		_generator.Init(new KeyGenerationParameters(new SecureRandom(), 256));
 	}
 
 	public static EcKeyPairFactory Create()

@@ -1,26 +1,19 @@
 using Org.BouncyCastle.Crypto;
 
 /// <summary>
-/// Wraps one BouncyCastle key pair; the private key leaves only through KeyProtector's
-/// password-based encryption.
+/// The other part of the wrapper: KeyProtector exports the public key and the private key, the
+/// latter only under its password-based encryption.
 /// </summary>
-internal sealed class KeyPairWrapper
+internal sealed partial class KeyPairWrapper
 {
-    private readonly AsymmetricCipherKeyPair keyPair;
-
-    internal KeyPairWrapper(AsymmetricCipherKeyPair keyPair)
-    {
-        this.keyPair = keyPair;
-    }
-
     public string EncryptPrivateKey(string password)
     {
         // The result is protected text, never the raw private key.
-        return KeyProtector.EncryptPrivateKey(keyPair.Private, password);
+        return KeyProtector.EncryptPrivateKey(_keyPair.Private, password);
     }
 
     public string ExportPublicKey()
     {
-        return KeyProtector.ExportPublicKey(keyPair.Public);
+        return KeyProtector.ExportPublicKey(_keyPair.Public);
     }
 }

@@ -7,7 +7,7 @@ using Org.BouncyCastle.OpenSsl;
 /// <summary>
 /// Wraps one key pair and hands each half to KeyCodec, which turns it into text.
 /// </summary>
-internal sealed class KeyPairWrapper
+internal sealed partial class KeyPairWrapper
 {
     private readonly AsymmetricCipherKeyPair _keyPair;
 
