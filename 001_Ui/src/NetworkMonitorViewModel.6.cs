@@ -85,8 +85,8 @@ public sealed partial class NetworkMonitorViewModel:ObservableRecipient
         obsInfo.ObsVersion = versionInfo.FileVersion ?? StringResources.GetString(-1988406584);
         obsInfo.ObsName = versionInfo.ProductName ?? StringResources.GetString(-1988406593);
         obsInfo.ObsPath = parent;
-        // Ids are count + 1, so they stay unique only while entries are never removed; after a
-        // removal the next id can repeat an existing one.
+        // Ids are count + 1; DeleteObs renumbers the rest after a removal, so they stay 1..n and
+        // the new id is unique.
         obsInfo.Id = this.ObsInfos.Count + 1;
         this.ObsInfos.Add(obsInfo);
         // The list is saved only after the add succeeds; if reading the version fails, nothing is
