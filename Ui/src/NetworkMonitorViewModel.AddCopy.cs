@@ -50,12 +50,12 @@ public sealed partial class NetworkMonitorViewModel:ObservableRecipient
         return;
       }
       // The new folder is placed inside the configured install folder.
-      string targetPath = System.IO.Path.Combine(this.ObsRootPath, StringResources.GetString(-1988406936));
-      string path;
+      string copiesDir = System.IO.Path.Combine(this.ObsRootPath, StringResources.GetString(-1988406936));
+      string newDir;
       try
       {
         // CopyObsFolder shows its own message boxes, so it runs on the UI thread.
-        path = await System.Windows.Application.Current.Dispatcher.InvokeAsync(() => this.CopyObsFolder(this.ObsRootPath, targetPath));
+        newDir = await System.Windows.Application.Current.Dispatcher.InvokeAsync(() => this.CopyObsFolder(this.ObsRootPath, copiesDir));
       }
       catch (Exception ex)
       {
@@ -65,33 +65,33 @@ public sealed partial class NetworkMonitorViewModel:ObservableRecipient
       }
       // An empty path from the copy returns with no message; it is treated as a stop the user
       // already knows about.
-      if (string.IsNullOrEmpty(path))
+      if (string.IsNullOrEmpty(newDir))
         return;
       // The executable is searched for again inside the copy, because a successful copy does not
       // prove the new folder holds a runnable install.
-      string parent = ObsConfig.FindObsExecutable(path);
-      if (string.IsNullOrEmpty(parent))
+      string obsExecutable = ObsConfig.FindObsExecutable(newDir);
+      if (string.IsNullOrEmpty(obsExecutable))
       {
         System.Windows.MessageBox.Show(StringResources.GetString(-1988407011), StringResources.GetString(-1988406810), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
         return;
       }
       try
       {
-        FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(parent);
-        obsInfo.ObsRootPath = path;
+        FileVersionInfo versionInfo = FileVersionInfo.GetVersionInfo(obsExecutable);
+        obsInfo.ObsRootPath = newDir;
         obsInfo.ParentObsRootPath = this.ObsRootPath;
         // FileVersion and ProductName can be null when the executable has no version resource, so
         // fallback text is used instead.
         obsInfo.ObsVersion = versionInfo.FileVersion ?? StringResources.GetString(-1988406584);
         obsInfo.ObsName = versionInfo.ProductName ?? StringResources.GetString(-1988406593);
-        obsInfo.ObsPath = parent;
+        obsInfo.ObsPath = obsExecutable;
         // Ids are count + 1; DeleteObs renumbers the rest after a removal, so they stay 1..n and
         // the new id is unique.
         obsInfo.Id = this.ObsInfos.Count + 1;
         this.ObsInfos.Add(obsInfo);
         // The list is saved only after the add succeeds; if reading the version fails, nothing is
         // saved.
-        ObsConfig.SaveConfig(this.defaultRootPath, this.ObsInfos);
+        ObsConfig.SaveConfig(this.configFilePath, this.ObsInfos);
         Log.Information(StringResources.GetString(-1988406634));
       }
       catch (FileNotFoundException)

@@ -15,8 +15,8 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
 
     public string NetworkStatusMessage
     {
-        get => filterText;
-        set => SetProperty(ref filterText, value);
+        get => networkStatusMessage;
+        set => SetProperty(ref networkStatusMessage, value);
     }
 
     public int NetworkResponseTime
@@ -27,14 +27,14 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
 
     public string ConnectedHost
     {
-        get => lastError;
-        set => SetProperty(ref lastError, value);
+        get => connectedHost;
+        set => SetProperty(ref connectedHost, value);
     }
 
     public int ConsecutiveNetworkFailures
     {
-        get => failureCount;
-        set => SetProperty(ref failureCount, value);
+        get => consecutiveNetworkFailures;
+        set => SetProperty(ref consecutiveNetworkFailures, value);
     }
 
     public DateTime NetworkFirstFailureTime
@@ -45,8 +45,8 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
 
     public int NextRetrySeconds
     {
-        get => pendingCount;
-        set => SetProperty(ref pendingCount, value);
+        get => nextRetrySeconds;
+        set => SetProperty(ref nextRetrySeconds, value);
     }
 
     public bool IsBusy
@@ -57,18 +57,18 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
 
     public string BusyMessage
     {
-        get => hostAddress;
-        set => SetProperty(ref hostAddress, value);
+        get => busyMessage;
+        set => SetProperty(ref busyMessage, value);
     }
 
-    private AsyncRelayCommand? refreshProcessesCommand;
-    private RelayCommand<ObsInfo>? killProcessCommand;
-    private RelayCommand? clearCommand;
-    private RelayCommand<ObsInfo>? selectProcessCommand;
-    private RelayCommand? saveCommand;
-    private RelayCommand? resetCommand;
-    private AsyncRelayCommand? stopAllCommand;
-    private AsyncRelayCommand? reconnectCommand;
+    private AsyncRelayCommand? addObsCommand;
+    private RelayCommand<ObsInfo>? startOrStopCommand;
+    private RelayCommand? getDeviceIdCommand;
+    private RelayCommand<ObsInfo>? removeObsCommand;
+    private RelayCommand? openAboutCommand;
+    private RelayCommand? showActivationWindowCommand;
+    private AsyncRelayCommand? testNtpCacheCommand;
+    private AsyncRelayCommand? showNetworkDiagnosticsCommand;
 
     /// <summary>
     /// Each command is created on first access and then cached in its field, so every binding reads
@@ -80,21 +80,21 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
     /// AsyncRelayCommand tracks its running task, so the view can watch execution while the add
     /// runs without blocking the UI thread.
     /// </summary>
-    public IAsyncRelayCommand AddObsCommand => refreshProcessesCommand ??= new AsyncRelayCommand(AddOBSInstanceAsync);
+    public IAsyncRelayCommand AddObsCommand => addObsCommand ??= new AsyncRelayCommand(AddOBSInstanceAsync);
 
-    public IRelayCommand<ObsInfo> StartOrStopCommand => killProcessCommand ??= new RelayCommand<ObsInfo>(ToggleObsRun);
+    public IRelayCommand<ObsInfo> StartOrStopCommand => startOrStopCommand ??= new RelayCommand<ObsInfo>(ToggleObsRun);
 
-    public IRelayCommand GetDeviceIdCommand => clearCommand ??= new RelayCommand(CopyObsPath);
+    public IRelayCommand GetDeviceIdCommand => getDeviceIdCommand ??= new RelayCommand(CopyDeviceId);
 
-    public IRelayCommand<ObsInfo> RemoveObsCommand => selectProcessCommand ??= new RelayCommand<ObsInfo>(DeleteObs);
+    public IRelayCommand<ObsInfo> RemoveObsCommand => removeObsCommand ??= new RelayCommand<ObsInfo>(DeleteObs);
 
-    public IRelayCommand OpenAboutCommand => saveCommand ??= new RelayCommand(ShowSettingsDialog);
+    public IRelayCommand OpenAboutCommand => openAboutCommand ??= new RelayCommand(ShowAboutDialog);
 
-    public IRelayCommand ShowActivationWindowCommand => resetCommand ??= new RelayCommand(ShowActivationWindow);
+    public IRelayCommand ShowActivationWindowCommand => showActivationWindowCommand ??= new RelayCommand(ShowActivationWindow);
 
-    public IAsyncRelayCommand TestNtpCacheCommand => stopAllCommand ??= new AsyncRelayCommand(ShowTimeSyncDiagnosticsAsync);
+    public IAsyncRelayCommand TestNtpCacheCommand => testNtpCacheCommand ??= new AsyncRelayCommand(ShowTimeSyncDiagnosticsAsync);
 
-    public IAsyncRelayCommand ShowNetworkDiagnosticsCommand => reconnectCommand ??= new AsyncRelayCommand(ProbeAndNotifyAsync);
+    public IAsyncRelayCommand ShowNetworkDiagnosticsCommand => showNetworkDiagnosticsCommand ??= new AsyncRelayCommand(ProbeAndNotifyAsync);
 
     private void OnUserLoaded(object sender, UserContext context)
     {
@@ -104,7 +104,7 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
     /// <summary>
     /// The sender is ignored; only the seconds reach the view.
     /// </summary>
-    private void InvokeOnUiThread(object sender, int retrySeconds)
+    private void OnNextRetrySecondsChanged(object sender, int retrySeconds)
     {
         // Invoke blocks the calling thread until the UI thread has run the assignment, so the
         // bound countdown changes on the dispatcher thread and the caller resumes only after the

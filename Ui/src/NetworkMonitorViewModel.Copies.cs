@@ -101,7 +101,7 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
     }
 
     [RelayCommand]
-    private void CopyObsPath()
+    private void CopyDeviceId()
     {
         var text = StringTable.Instance.GetText();
         Clipboard.SetDataObject(text);
@@ -149,7 +149,7 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
                 ObsInfos[i].Id = i + 1;
             // The list is saved only after renumbering, so the stored ids match the ones in
             // memory.
-            SaveConfig(defaultRootPath, ObsInfos);
+            SaveConfig(configFilePath, ObsInfos);
             Log.Debug(StringResources.GetString(-1988403202));
         }
         catch (Exception ex)
@@ -163,9 +163,9 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
     }
 
     [RelayCommand]
-    private void ShowSettingsDialog()
+    private void ShowAboutDialog()
     {
-        var result = dialogService.OpenDialog<AboutViewModel>(StringResources.GetString(-1988403249));
+        dialogService.OpenDialog<AboutViewModel>(StringResources.GetString(-1988403249));
     }
 
     public static void CreateShortcut(string targetPath, string shortcutPath, string workingDirectory)
@@ -340,7 +340,7 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
                 // DeleteObs renumbers to keep this true.
                 obsInfo.Id = ObsInfos.Count + 1;
                 ObsInfos.Add(obsInfo);
-                SaveConfig(defaultRootPath, ObsInfos);
+                SaveConfig(configFilePath, ObsInfos);
                 Log.Information(StringResources.GetString(-1988406634));
             }
             catch (FileNotFoundException)

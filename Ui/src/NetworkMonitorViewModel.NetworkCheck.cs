@@ -129,10 +129,10 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
                     if (result.GetConsecutiveFailures() >= 3 && !networkWarningShown)
                     {
                         networkWarningShown = true;
-                        var message5 = StringResources.GetString(-1988405556) +
-                                       StringResources.GetString(-1988405719) + duration.TotalMinutes.ToString(StringResources.GetString(-1988405730)) + StringResources.GetString(-1988405753);
+                        var warningMessage = StringResources.GetString(-1988405556) +
+                                             StringResources.GetString(-1988405719) + duration.TotalMinutes.ToString(StringResources.GetString(-1988405730)) + StringResources.GetString(-1988405753);
 
-                        MessageBox.Show(message5,
+                        MessageBox.Show(warningMessage,
                             StringResources.GetString(-1988405260),
                             MessageBoxButton.OK,
                             MessageBoxImage.Warning);
@@ -142,10 +142,10 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
                     }
                     else if (result.GetConsecutiveFailures() >= 8)
                     {
-                        var message8 = StringResources.GetString(-1988405329) +
-                                       StringResources.GetString(-1988405719) + duration.TotalHours.ToString(StringResources.GetString(-1988409829)) + StringResources.GetString(-1988407134);
+                        var errorMessage = StringResources.GetString(-1988405329) +
+                                           StringResources.GetString(-1988405719) + duration.TotalHours.ToString(StringResources.GetString(-1988409829)) + StringResources.GetString(-1988407134);
 
-                        MessageBox.Show(message8,
+                        MessageBox.Show(errorMessage,
                             StringResources.GetString(-1988407121),
                             MessageBoxButton.OK,
                             MessageBoxImage.Error);

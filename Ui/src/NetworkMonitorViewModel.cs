@@ -10,28 +10,21 @@ using CommunityToolkit.Mvvm.Messaging;
 using Ookii.Dialogs.Wpf;
 using Serilog;
 
-public partial class NetworkMonitorViewModel : ObservableRecipient
+public sealed partial class NetworkMonitorViewModel : ObservableRecipient
 {
-    private string defaultRootPath;
+    private string configFilePath;
     private readonly Random random;
     [ObservableProperty]
     private string? lastMessage;
     private readonly PageLoader networkMonitor;
-    [ObservableProperty]
-    private string? filterText;
-    [ObservableProperty]
-    private string? lastError;
-    [ObservableProperty]
-    private string? hostAddress;
-}
-public sealed partial class NetworkMonitorViewModel
-{
+    private string? networkStatusMessage;
+    private string? busyMessage;
     private readonly IDialogService dialogService;
     private readonly IViewService viewService;
-    private readonly ActivationViewModel activationContext;
+    private readonly ActivationViewModel activationViewModel;
     private System.Timers.Timer refreshTimer;
     private readonly IMessenger? messenger;
-    public ActivationViewModel ActivationViewModel => activationContext;
+    public ActivationViewModel ActivationViewModel => activationViewModel;
 
     [ObservableProperty]
     private UserProfile user;
@@ -79,25 +72,23 @@ public sealed partial class NetworkMonitorViewModel
 
     [ObservableProperty]
     private int successCount;
-    [ObservableProperty]
-    private int failureCount;
+    private int consecutiveNetworkFailures;
     [ObservableProperty]
     private DateTime lastCheckTime;
     private bool isChecking;
-    [ObservableProperty]
-    private int pendingCount;
+    private int nextRetrySeconds;
     private bool isBusy;
-    public NetworkMonitorViewModel(ActivationViewModel activationContext, IDialogService dialogService, IMessenger messenger, UserProfile user, IViewService viewService)
+    public NetworkMonitorViewModel(ActivationViewModel activationViewModel, IDialogService dialogService, IMessenger messenger, UserProfile user, IViewService viewService)
     {
-        defaultRootPath = ObsConfig.GetConfigFilePath();
+        configFilePath = ObsConfig.GetConfigFilePath();
         random = new Random();
         lastMessage = string.Empty;
         networkMonitor = new PageLoader();
-        filterText = string.Empty;
-        lastError = string.Empty;
-        hostAddress = string.Empty;
+        networkStatusMessage = string.Empty;
+        connectedHost = string.Empty;
+        busyMessage = string.Empty;
         var pollHandler = new NetworkMonitorViewModel.NetworkTimerHandler { Owner = this };
-        this.activationContext = activationContext;
+        this.activationViewModel = activationViewModel;
         this.dialogService = dialogService;
         this.messenger = messenger;
         this.viewService = viewService;
@@ -112,7 +103,7 @@ public sealed partial class NetworkMonitorViewModel
         StartRefreshTimer();
         ObsInfos = [];
         ObsConfig.LoadObsInfos(ObsInfos);
-        InitializeRootPath(defaultRootPath);
+        InitializeRootPath(configFilePath);
         
         // Items loaded before the CollectionChanged hook get their handler here. Items added later
         // are hooked in OnObsInfosCollectionChanged, so each item is subscribed exactly once.
@@ -132,7 +123,7 @@ public sealed partial class NetworkMonitorViewModel
         ConnectedHost = string.Empty;
         
         networkMonitor.Completed += OnNetworkStatusChanged;
-        networkMonitor.NextRetrySecondsChanged += InvokeOnUiThread;
+        networkMonitor.NextRetrySecondsChanged += OnNextRetrySecondsChanged;
         
         // Also a one-shot timer, firing 3000 ms after construction. The handler object holds this
         // view model as Owner, so the timer callback can reach it.
