@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Timers;
 using CommunityToolkit.Mvvm.ComponentModel;
-using CommunityToolkit.Mvvm.Messaging;
 
 public sealed partial class NetworkMonitorViewModel : ObservableRecipient
 {
@@ -41,33 +39,5 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
         ObsInfos!.Clear();
         ObsConfig.LoadObsInfos(ObsInfos);
         return Task.CompletedTask;
-    }
-
-    /// <summary>
-    /// Runs the owner's network check once when the start-up timer fires.
-    /// </summary>
-    private sealed class NetworkTimerHandler
-    {
-        public NetworkMonitorViewModel Owner = null!;
-        public System.Timers.Timer PollTimer = null!;
-
-        internal void OnElapsed(object? sender, ElapsedEventArgs e) => Owner.OnRefreshTimerTick(sender!, e);
-    }
-
-    /// <summary>
-    /// The delegates that the view model creates once and shares between instances.
-    /// </summary>
-    private sealed class NetworkPredicateCache
-    {
-        public static readonly NetworkPredicateCache Instance = new();
-        public static MessageHandler<object, StatusMessage>? NetworkMessageHandler;
-        public static Func<ObsInfo, bool>? RunningFilterOne;
-        public static Func<ObsInfo, bool>? RunningFilterTwo;
-
-        internal bool IsRunningOne(ObsInfo obs) => obs.IsRunning;
-
-        internal bool IsRunningTwo(ObsInfo obs) => obs.IsRunning;
-
-        internal void HandleMessage(object recipient, StatusMessage message) => ((NetworkMonitorViewModel)recipient).LastMessage = message.Text;
     }
 }

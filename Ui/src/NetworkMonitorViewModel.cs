@@ -87,16 +87,12 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
         networkStatusMessage = string.Empty;
         connectedHost = string.Empty;
         busyMessage = string.Empty;
-        var pollHandler = new NetworkMonitorViewModel.NetworkTimerHandler { Owner = this };
         this.activationViewModel = activationViewModel;
         this.dialogService = dialogService;
         this.messenger = messenger;
         this.viewService = viewService;
         User = user;
-        // The handler delegate is created once and stored in a static field by ??=, so every
-        // instance registers the same delegate.
-        this.messenger.Register<StatusMessage>(this,
-            NetworkMonitorViewModel.NetworkPredicateCache.NetworkMessageHandler ??= NetworkMonitorViewModel.NetworkPredicateCache.Instance.HandleMessage);
+        this.messenger.Register<NetworkMonitorViewModel, StatusMessage>(this, (recipient, message) => recipient.LastMessage = message.Text);
         this.messenger.Register<UserContext>(this, OnUserLoaded);
         // The refresh timer starts before ObsInfos is set, but its first tick comes only after
         // 600000 ms.
@@ -125,11 +121,11 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
         networkMonitor.Completed += OnNetworkStatusChanged;
         networkMonitor.NextRetrySecondsChanged += OnNextRetrySecondsChanged;
         
-        // Also a one-shot timer, firing 3000 ms after construction. The handler object holds this
-        // view model as Owner, so the timer callback can reach it.
-        pollHandler.PollTimer = new System.Timers.Timer(3000) { AutoReset = false };
-        pollHandler.PollTimer.Elapsed += pollHandler.OnElapsed;
-        pollHandler.PollTimer.Start();
+        // Also a one-shot timer, firing 3000 ms after construction, that runs the first network
+        // check.
+        var pollTimer = new System.Timers.Timer(3000) { AutoReset = false };
+        pollTimer.Elapsed += OnRefreshTimerTick;
+        pollTimer.Start();
     }
     private void LoadLanguages()
     {
@@ -171,16 +167,11 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
     private double GetRefreshInterval() => random.Next(600000, 600000);
     private void StopAllProcesses()
     {
-
-        // target is kept outside the try so the catch can log the pid of the item that failed.
-        ObsInfo target = default;
         // Where is lazy, so the predicate runs during the foreach. Setting IsRunning to false
         // inside the loop does not change the list that is being walked.
-        var runningInfos = ObsInfos
-            .Where(NetworkMonitorViewModel.NetworkPredicateCache.RunningFilterOne ??= NetworkMonitorViewModel.NetworkPredicateCache.Instance.IsRunningOne);
-        foreach (var obsInfo in runningInfos)
+        var runningInfos = ObsInfos.Where(obs => obs.IsRunning);
+        foreach (var target in runningInfos)
         {
-            target = obsInfo;
             try
             {
                 // GetProcessById throws if the pid is no longer live. The catch logs it and leaves
@@ -198,8 +189,7 @@ public sealed partial class NetworkMonitorViewModel : ObservableRecipient
 
         // The count is recomputed after every kill attempt, so failed kills stay in
         // ObsRunningCount.
-        ObsRunningCount = ObsInfos.Count(NetworkMonitorViewModel.NetworkPredicateCache.RunningFilterTwo ??=
-            NetworkMonitorViewModel.NetworkPredicateCache.Instance.IsRunningTwo);
+        ObsRunningCount = ObsInfos.Count(obs => obs.IsRunning);
     }
     private void ResetState()
     {

@@ -18,22 +18,13 @@ public static class TextBoxPlaceholder
     {
         if (dependencyObject is TextBox textBox)
         {
-            // Each handler delegate is created once and cached, so every TextBox shares the same
-            // instances; assigning the placeholder again adds the handlers again, since nothing
-            // unsubscribes here.
-            textBox.Loaded += PlaceholderHandlers.LoadedHandler ??= new RoutedEventHandler(OnLoaded);
-            textBox.GotFocus += PlaceholderHandlers.GotFocusHandler ??= new RoutedEventHandler(OnGotFocus);
-            textBox.LostFocus += PlaceholderHandlers.LostFocusHandler ??= new RoutedEventHandler(OnLostFocus);
-            textBox.TextChanged += PlaceholderHandlers.TextChangedHandler ??= new TextChangedEventHandler(OnTextChanged);
+            // Assigning the placeholder again adds the handlers again, since nothing unsubscribes
+            // here.
+            textBox.Loaded += OnLoaded;
+            textBox.GotFocus += OnGotFocus;
+            textBox.LostFocus += OnLostFocus;
+            textBox.TextChanged += OnTextChanged;
         }
-    }
-
-    static class PlaceholderHandlers
-    {
-        public static RoutedEventHandler? LoadedHandler;
-        public static RoutedEventHandler? GotFocusHandler;
-        public static RoutedEventHandler? LostFocusHandler;
-        public static TextChangedEventHandler? TextChangedHandler;
     }
 
     static void OnLoaded(object? sender, RoutedEventArgs e)
@@ -81,14 +72,13 @@ public static class TextBoxPlaceholder
     static void ShowPlaceholder(TextBox textBox)
     {
         var placeholder = GetPlaceholder(textBox);
-        // Handlers are detached while the hint text and colour are set, then reattached with the
-        // same cached delegates so the -= and += match.
-        textBox.GotFocus -= PlaceholderHandlers.GotFocusHandler ??= new RoutedEventHandler(OnGotFocus);
-        textBox.LostFocus -= PlaceholderHandlers.LostFocusHandler ??= new RoutedEventHandler(OnLostFocus);
+        // Handlers are detached while the hint text and colour are set, then reattached.
+        textBox.GotFocus -= OnGotFocus;
+        textBox.LostFocus -= OnLostFocus;
         // Foreground is set before Text so the hint is already grey when it appears.
         textBox.Foreground = System.Windows.Media.Brushes.Gray;
         textBox.Text = placeholder;
-        textBox.GotFocus += PlaceholderHandlers.GotFocusHandler ??= new RoutedEventHandler(OnGotFocus);
-        textBox.LostFocus += PlaceholderHandlers.LostFocusHandler ??= new RoutedEventHandler(OnLostFocus);
+        textBox.GotFocus += OnGotFocus;
+        textBox.LostFocus += OnLostFocus;
     }
 }
