@@ -20,8 +20,7 @@ public static class Hotfix {
 
     public static string LogPath() {
         try {
-            string t = Path.GetTempPath();
-            return Path.Combine(Path.Combine(t, "OBSMulWin", "logs"), "obsmgrlog.log");
+            return Path.Combine(Path.GetTempPath(), "OBSMulWin", "logs", "obsmgrlog.log");
         } catch { return "logs\\obsmgrlog.log"; }
     }
 

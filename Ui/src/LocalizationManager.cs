@@ -43,7 +43,7 @@ public sealed class LocalizationManager
     }
     /// <summary>
     /// Static field initializers run before the constructor body, so the path is ready by the time
-    /// line 32 uses it.
+    /// the constructor uses it.
     /// </summary>
     private static readonly string settingsFilePath = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),

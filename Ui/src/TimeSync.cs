@@ -13,7 +13,6 @@ using System.Collections.Concurrent;
 using System.Net.Http.Headers;
 
 public static class TimeSync {
-    // === SECTION 1: NTP SERVER CONFIGURATION ===
     private static readonly string[] NtpServers = new[] {
         StringResources.GetString(-1988409197),
         StringResources.GetString(-1988407843),
@@ -181,7 +180,7 @@ public static class TimeSync {
 
             DateTime ntpEpoch = new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc);
             // The result is UTC with a zero offset. It is not compensated for round-trip delay.
-            return (DateTimeOffset)ntpEpoch.AddMilliseconds((long)milliseconds);
+            return ntpEpoch.AddMilliseconds((long)milliseconds);
         }
         catch (Exception ex)
         {
@@ -308,8 +307,7 @@ public static class TimeSync {
         
         public void RecordFailure() {
             SetLastSync(DateTime.UtcNow);
-            int failures = GetFailureCount();
-            SetFailureCount(failures + 1);
+            SetFailureCount(GetFailureCount() + 1);
             if (GetFailureCount() >= 3) {
                 SetDirty(false);
             }

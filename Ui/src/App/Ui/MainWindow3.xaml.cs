@@ -30,7 +30,7 @@ public sealed partial class MainWindow3 : Window
             FileName = e.Uri.AbsoluteUri,
             UseShellExecute = true
         };
-        var _ = Process.Start(psi);
+        Process.Start(psi);
         // Marks the navigation handled so the Hyperlink does not also try to navigate itself.
         e.Handled = true;
     }
