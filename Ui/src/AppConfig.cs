@@ -9,7 +9,7 @@ internal sealed class AppConfig
 
 	private string[] _tags;
 
-	private StringHolder _holder;
+	private StringWrapper _holder;
 
 	public string GetPrimaryText()
 	{
@@ -41,12 +41,12 @@ internal sealed class AppConfig
 		_tags = value;
 	}
 
-	public StringHolder GetHolder()
+	public StringWrapper GetHolder()
 	{
 		return _holder;
 	}
 
-	public void SetHolder(StringHolder value)
+	public void SetHolder(StringWrapper value)
 	{
 		_holder = value;
 	}
